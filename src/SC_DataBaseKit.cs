@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class SC_DataBaseKit : MonoBehaviour {
 
-    string address = "http://dbkit-server.example/Smaple.ashx";
+    public string address = "http://dbkit-server.example/Smaple.ashx";
     
 	// Use this for initialization
 	void Start () {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DefinedVars;
+using static DefinedVars;
 using Facebook.MiniJSON;
 
 public class SC_GuiManager : MonoBehaviour {
@@ -77,7 +77,6 @@ public class SC_GuiManager : MonoBehaviour {
 
 	public void Init(){
 		CalcResolution();
-		InitMenuButtonsLogic();
 		
 		Debug.Log("Android");
 		Debug.Log(SystemInfo.deviceModel);
@@ -111,6 +110,7 @@ public class SC_GuiManager : MonoBehaviour {
 		default :
 			break;
 		}
+		InitMenuButtonsLogic();
 	}
 
 	public void InitMenuButtonsLogic(){
