@@ -146,7 +146,7 @@ public static class Program
 		cannon.bulletExitPrefab = scene["Cannon_BulletExit"];
 		cannon.bulletsHolder = scene["Cannon_Bullets"];
 		cannon.IronDomeCannon = scene["Cannon_Barrel"];
-		scene["SC_AudioManager"].AddComponent<SC_AudioManager>().audioSourceAmount = 2;
+		scene["SC_AudioManager"].AddComponent<SC_AudioManager>().audioSourceAmount = 3;
 		scene["SC_DataBaseKit"].AddComponent<SC_DataBaseKit>().address = Setting("DBKIT_ADDRESS", "http://127.0.0.1:5080/");
 		scene["SC_MenuLogic"].AddComponent<SC_MenuLogic>();
 		scene["SC_GameController"].AddComponent<SC_GameController>();

@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Web;
 
@@ -19,6 +20,7 @@ public static class Program
 	static readonly List<Dictionary<string, string>> mails = new List<Dictionary<string, string>>();
 	static readonly Dictionary<string, List<KeyValuePair<int, string>>> highScores = new Dictionary<string, List<KeyValuePair<int, string>>>();
 	static int mailCounter;
+	static readonly JsonSerializerOptions plainText = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 	public static void Main()
 	{
@@ -40,11 +42,16 @@ public static class Program
 			{
 				reply = new Dictionary<string, string> { { "Error", e.Message } };
 			}
-			byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+			byte[] bytes = Encoding.UTF8.GetBytes(Json(reply));
 			context.Response.ContentType = "application/json";
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
 		}
+	}
+
+	static string Json(object _Value)
+	{
+		return JsonSerializer.Serialize(_Value, plainText);
 	}
 
 	static Dictionary<string, string> Reply(params string[] _KeysAndValues)
@@ -110,7 +117,7 @@ public static class Program
 			for (int i = 0; i < pulled.Count; i++)
 			{
 				string[] columns = { "Id", "InviterId", "BetAmount", "InviteDate", "HavePulled" };
-				rows[i.ToString()] = JsonSerializer.Serialize(columns.ToDictionary(c => c, c => pulled[i][c]));
+				rows[i.ToString()] = Json(columns.ToDictionary(c => c, c => pulled[i][c]));
 				pulled[i]["HavePulled"] = "True";
 			}
 			return rows;
@@ -135,7 +142,7 @@ public static class Program
 			{
 				return Reply(service, "False");
 			}
-			return Reply(service, "True", "CreditCardsDictionary", JsonSerializer.Serialize(cards.Select((c, i) => (i, c)).ToDictionary(p => p.i.ToString(), p => p.c)));
+			return Reply(service, "True", "CreditCardsDictionary", Json(cards.Select((c, i) => (i, c)).ToDictionary(p => p.i.ToString(), p => p.c)));
 		case "GetHighScore":
 			return Reply(service, "True", "ScoreList", ScoreList(_Request["GameId"]));
 		case "SetHighScore":
@@ -174,8 +181,8 @@ public static class Program
 		{
 			string score = i < scores.Count ? scores[i].Key.ToString() : "-1";
 			string name = i < scores.Count ? scores[i].Value : string.Empty;
-			slots[(i + 1).ToString()] = JsonSerializer.Serialize(Reply(score, name));
+			slots[(i + 1).ToString()] = Json(Reply(score, name));
 		}
-		return JsonSerializer.Serialize(slots);
+		return Json(slots);
 	}
 }

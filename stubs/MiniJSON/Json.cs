@@ -2,15 +2,18 @@
 // System.Text.Json. Objects become Dictionary<string, object>, arrays List<object>, numbers long
 // or double; text that is not JSON gives null.
 using System.Collections.Generic;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace MiniJSON
 {
 	public static class Json
 	{
+		static readonly JsonSerializerOptions plainText = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
 		public static string Serialize(object _Obj)
 		{
-			return JsonSerializer.Serialize(_Obj);
+			return JsonSerializer.Serialize(_Obj, plainText);
 		}
 
 		public static object Deserialize(string _Json)
