@@ -130,6 +130,8 @@ public static class Program
 		missile.missileMesh = Make("Missile_Mesh", "Missile", "Missile", typeof(BoxCollider));
 		missile.missileScore = Prefab("Score", "Untagged", typeof(SC_DestroyScore), typeof(PackedSprite));
 		missile.explosions = Numbered("Explosion", 0, 9).Select(n => Prefab(n, "Untagged", typeof(PackedSprite))).ToList();
+		missile.haveXForce = true;
+		missile.xForce = 20;
 		missile.missilesTextures = new List<GameObject>();
 		missile.missilesMeshs = new List<GameObject>();
 
@@ -276,8 +278,8 @@ public static class Program
 	/// </summary>
 	static void Hit(string _A, string _B)
 	{
-		var a = Contact(_A);
-		var b = Contact(_B);
+		(GameObject go, Collider collider) a = Contact(_A);
+		(GameObject go, Collider collider) b = Contact(_B);
 		if (a.collider == null || b.collider == null)
 		{
 			Console.WriteLine("No contact between " + _A + " and " + _B);
@@ -310,7 +312,7 @@ public static class Program
 		IEnumerable<object> targets = go != null ? go.components.Cast<object>() : new object[] { null };
 		Type[] types = go != null ? go.components.Select(c => c.GetType()).ToArray() : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(_Name)).Where(t => t != null).Take(1).ToArray();
 		BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-		foreach (var (target, type) in targets.Zip(types))
+		foreach ((object target, Type type) in targets.Zip(types))
 		{
 			MethodInfo method = type.GetMethods(flags).FirstOrDefault(m => m.Name == _Member && m.GetParameters().Count(p => !p.IsOptional) <= _Args.Length && m.GetParameters().Length >= _Args.Length);
 			FieldInfo field = type.GetField(_Member, flags);
