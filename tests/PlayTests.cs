@@ -115,6 +115,19 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void TheLastLifeLostEndsTheGameLost()
+	{
+		using (Server server = new Server())
+		{
+			string output = server.Run(Round(new[] { "wait 5.2" }.Concat(Enumerable.Repeat("hit Missile(Clone) Gui_Game_Floor", 5)).Concat(new[] { "show" }).ToArray()));
+			Assert.Contains("Game Over False", output);
+			Assert.Equal(1, Game.Count(output, "Gui_Game_Life00 animation Dead"));
+			Assert.Equal(1, Game.Count(output, "Gui_Game_GameOverScreen"));
+			Assert.Equal(0, Game.Count(output, "Gui_Game_RedBox"));
+		}
+	}
+
+	[Fact]
 	public void TheSoundToggleMutesThenTurnsSoundBackOnAndSavesIt()
 	{
 		string prefs = Game.NewPrefs();
