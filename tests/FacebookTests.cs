@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -13,7 +12,7 @@ public class FacebookTests
 	{
 		using (Server server = new Server())
 		{
-			string output = server.Run(Game.WonRound.Concat(new[] { "tap Input_Game_Share", "key A" }).ToArray());
+			string output = server.Run(Game.After(Game.WonRound, "tap Input_Game_Share", "key A"));
 			Assert.Single(Regex.Matches(output, "^FB.Login: ", RegexOptions.Multiline));
 			Assert.Equal(2, Regex.Matches(output, "^FB.Feed: My score: 400 \\|", RegexOptions.Multiline).Count);
 			Assert.True(output.IndexOf("FB.Login: ") < output.IndexOf("FB.Feed: "));

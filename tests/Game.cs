@@ -23,6 +23,11 @@ public static class Game
 		.Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { "click 400 100", "hit Bullet" + i + " Missile(Clone)", "wait 0.6" }))
 		.Concat(Enumerable.Repeat("hit Missile(Clone) Gui_Game_Floor", 4)).Concat(new[] { "wait 1.5" }).ToArray();
 
+	public static string[] After(string[] _First, params string[] _Lines)
+	{
+		return _First.Concat(_Lines).ToArray();
+	}
+
 	public static string NewPrefs()
 	{
 		return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".json");

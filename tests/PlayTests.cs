@@ -10,7 +10,7 @@ public class PlayTests
 {
 	static string[] Round(params string[] _Lines)
 	{
-		return Game.Round.Concat(_Lines).ToArray();
+		return Game.After(Game.Round, _Lines);
 	}
 
 	[Fact]

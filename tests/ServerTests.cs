@@ -8,11 +8,6 @@ using Xunit;
 /// </summary>
 public class ServerTests
 {
-	static string[] After(string[] _First, params string[] _Lines)
-	{
-		return _First.Concat(_Lines).ToArray();
-	}
-
 	[Fact]
 	public void TheHighScoreListOpensFromTheMenuAfterTheDownload()
 	{
@@ -34,7 +29,7 @@ public class ServerTests
 		{
 			string prefs = Game.NewPrefs();
 			server.Settings["PLAYERPREFS"] = prefs;
-			string output = server.Run(After(Game.WonRound, "show"));
+			string output = server.Run(Game.After(Game.WonRound, "show"));
 			Assert.Contains("Game Over True", output);
 			Assert.Contains("Gui_Game_GameOverScreenTime \"10\"", output);
 			Assert.Contains("Gui_Game_GameOverScreenMissed \"4\"", output);
@@ -63,7 +58,7 @@ public class ServerTests
 			string prefs = Game.NewPrefs();
 			File.WriteAllText(prefs, "{\"HighScore\":1000}");
 			server.Settings["PLAYERPREFS"] = prefs;
-			output = server.Run(After(Game.WonRound, "show"));
+			output = server.Run(Game.After(Game.WonRound, "show"));
 			Assert.Contains("Gui_Game_GameOverScreenHighScore \"1000\"", output);
 			Assert.Equal(1, Game.Count(output, "Input_Game_ViewHighScore"));
 			Assert.Equal(0, Game.Count(output, "Input_Game_SaveHighScore"));
@@ -77,7 +72,7 @@ public class ServerTests
 		using (Server server = new Server())
 		{
 			server.Run("key S");
-			string output = server.Run(After(Game.WonRound, "tap Input_Game_SaveHighScore", "tap Input_Game_SubmitHighScoreTextBox", "type Ann", "show",
+			string output = server.Run(Game.After(Game.WonRound, "tap Input_Game_SaveHighScore", "tap Input_Game_SubmitHighScoreTextBox", "type Ann", "show",
 				"tap Input_Game_SubmitHighScore", "tap Input_Game_ViewHighScore", "show"));
 			Assert.Equal(1, Game.Count(output, "Input_Game_SubmitHighScoreText \"Ann\""));
 			Assert.Equal(1, Game.Count(output, "ScoreName01 \"BigMan\""));
@@ -92,7 +87,7 @@ public class ServerTests
 		using (Server server = new Server())
 		{
 			server.Run(Enumerable.Repeat("key S", 10).ToArray());
-			string output = server.Run(After(Game.WonRound, "tap Input_Game_ViewHighScore", "show", "tap Input_Global_HighScoreBack", "show",
+			string output = server.Run(Game.After(Game.WonRound, "tap Input_Game_ViewHighScore", "show", "tap Input_Global_HighScoreBack", "show",
 				"tap Input_Game_PopUpsClose", "show"));
 			Assert.Equal(1, Game.Count(output, "ScoreName10 \"BigMan\""));
 			Assert.Equal(1, Game.Count(output, "Gui_Game_GameOverScreen"));
