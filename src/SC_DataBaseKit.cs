@@ -245,6 +245,12 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         Dictionary<string, object> _dict2 = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
 
+        if (w.error != null || _dict2 == null)
+        {
+            Debug.Log("UpdateUserCurrency failed " + w.error);
+            yield break;
+        }
+
         if (UpdateCurrency != null)
         {
             UpdateCurrency((string)_dict2["CurrentVirtualCurrency"]);
@@ -285,6 +291,12 @@ public class SC_DataBaseKit : MonoBehaviour {
         Debug.Log(w.text);
 
         Dictionary<string, object> _dict2 = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
+
+        if (w.error != null || _dict2 == null)
+        {
+            Debug.Log("UpdateUserRealCurrency failed " + w.error);
+            yield break;
+        }
         
         if (UpdateRealCurrency != null)
         {
@@ -350,6 +362,12 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         Dictionary<string, object> _dict2 = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
 
+        if (w.error != null || _dict2 == null)
+        {
+            Debug.Log("ReturnCurrencyAmount failed " + w.error);
+            yield break;
+        }
+
         if (CurrentBalance != null)
         {
             CurrentBalance((string)_dict2["CurrentVirtualCurrency"], (string)_dict2["CurrentRealCurrency"]);
@@ -384,6 +402,15 @@ public class SC_DataBaseKit : MonoBehaviour {
         Debug.Log(w.text);
 
         Dictionary<string, object> _dict2 = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
+
+        if (w.error != null || _dict2 == null)
+        {
+            if (OnEmailLoginResponse != null)
+            {
+                OnEmailLoginResponse("False", "0", w.error ?? w.text);
+            }
+            yield break;
+        }
 
         if (OnEmailLoginResponse != null)
         {
@@ -423,7 +450,7 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         if (OnDepositMoney != null)
         {
-            if (_dic2["DepositMoney"].ToString() == "True")
+            if (w.error == null && _dic2 != null && _dic2["DepositMoney"].ToString() == "True")
             {
                 Debug.Log("DepositMoney True");
                 OnDepositMoney(true);
@@ -491,6 +518,12 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         Dictionary<string, object> _retDict = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
 
+        if (w.error != null || _retDict == null)
+        {
+            Debug.Log("PullMail failed " + w.error);
+            yield break;
+        }
+
         int _amount = int.Parse(_retDict["AmountOfRows"].ToString());
 
 
@@ -552,7 +585,7 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         Debug.Log(w.text);
 
-        if(OnDeleteMail != null)
+        if(w.error == null && OnDeleteMail != null)
         {
             OnDeleteMail();
         }
@@ -585,6 +618,15 @@ public class SC_DataBaseKit : MonoBehaviour {
 
 
         Dictionary<string, object> _dict2 = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
+
+        if (w.error != null || _dict2 == null)
+        {
+            if (OnRegisterRealCurrencyUser != null)
+            {
+                OnRegisterRealCurrencyUser(false, w.error ?? w.text);
+            }
+            yield break;
+        }
 
         Debug.Log(_dict2["RegisterRealCurrencyUser"].ToString() + " " + _dict2["Error"].ToString());
 
@@ -633,7 +675,7 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         if (OnCreditCardInsert != null)
         {
-            if (_dic2["InsertCreditCard"].ToString() == "True")
+            if (w.error == null && _dic2 != null && _dic2["InsertCreditCard"].ToString() == "True")
             {
                 Debug.Log("InsertCreditCard True");
                 OnCreditCardInsert(true);
@@ -671,7 +713,7 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         if (OnGetCreditCards != null)
         {
-            if (_dict2["GetCreditCards"].ToString() == "True")
+            if (w.error == null && _dict2 != null && _dict2["GetCreditCards"].ToString() == "True")
             {
                 Debug.Log("GetCreditCards " + _dict2["GetCreditCards"].ToString());
                 string _s = _dict2["CreditCardsDictionary"].ToString();
@@ -711,7 +753,7 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         if (OnGetScoreList != null)
         {
-            if (_dict2["GetHighScore"].ToString() == "True")
+            if (w.error == null && _dict2 != null && _dict2["GetHighScore"].ToString() == "True")
             {
                 Debug.Log(_dict2["ScoreList"].ToString());
                 string _s = _dict2["ScoreList"].ToString();
@@ -771,7 +813,7 @@ public class SC_DataBaseKit : MonoBehaviour {
 
         Dictionary<string, object> _dict2 = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
 
-        if (_dict2["SetHighScore"].ToString() == "True")
+        if (w.error == null && _dict2 != null && _dict2["SetHighScore"].ToString() == "True")
         {
             Debug.Log(_dict2["ScoreList"].ToString());
             string _s = _dict2["ScoreList"].ToString();

@@ -266,10 +266,11 @@ public class SC_MenuLogic : MonoBehaviour
 	/// Label names are zero-padded for rows 1 to 9 and unpadded from row 10: i=0 gives
 	/// "ScoreName01", i=9 gives "ScoreName10". Every row in the list needs matching label objects
 	/// or the lookup throws. The key "-1" marks an empty slot and is shown as "Empty" with score 0.
+	/// Before any good download there is no list, and the rows keep their text.
 	/// </summary>
 	public void HighScoreLogic()
 	{
-		for(int i=0; i<highScore.Count; i++)
+		for(int i=0; highScore != null && i<highScore.Count; i++)
 		{
 			Dictionary<string, string> newScoreList = highScore[i];
 			
@@ -307,7 +308,8 @@ public class SC_MenuLogic : MonoBehaviour
 	
 	/// <summary>
 	/// Returns true if _Value beats any entry, not just the lowest one. For scores 500, 300 and -1,
-	/// a value of 100 beats -1 and returns true. Every key must parse as an int.
+	/// a value of 100 beats -1 and returns true. Every key must parse as an int. Before any good
+	/// download there is no list, and no value qualifies.
 	/// </summary>
 	public bool CheckForNewHighScore(int _Value)
 	{
@@ -316,7 +318,7 @@ public class SC_MenuLogic : MonoBehaviour
 		// of 0 or less never qualifies.
 		gameHighScore = 0;
 		
-		if(_Value > 0)
+		if(_Value > 0 && highScore != null)
 		{
 			for(int i=0; i<highScore.Count; i++)
 			{

@@ -128,6 +128,17 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void WithoutTheListARoundStillEndsAndViewOpensTheEmptyList()
+	{
+		string output = Game.Run(Game.After(Game.WonRound, "show", "tap Input_Game_ViewHighScore", "tap Input_Global_HighScoreBack", "show"));
+		Assert.Equal(1, Game.Count(output, "Game Over True"));
+		Assert.Equal(0, Game.Count(output, "Missile_Texture"));
+		Assert.Equal(2, Game.Count(output, "Input_Game_ViewHighScore"));
+		Assert.Equal(2, Game.Count(output, "Gui_Game_GameOverScreen"));
+		Assert.DoesNotContain("NullReferenceException", output);
+	}
+
+	[Fact]
 	public void TheSoundToggleMutesThenTurnsSoundBackOnAndSavesIt()
 	{
 		string prefs = Game.NewPrefs();

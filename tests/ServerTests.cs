@@ -181,4 +181,22 @@ public class ServerTests
 			Assert.Contains("Event OnDepositMoney: False", output);
 		}
 	}
+
+	[Fact]
+	public void WithoutAnAnswerEachCallReportsFailureAndNothingThrows()
+	{
+		string output = Game.Run("call SC_DataBaseKit LoginEmail dev1 a@b.c pw", "call SC_DataBaseKit UpdateUserCurrency dev1 5 Addition",
+			"call SC_DataBaseKit UpdateUserRealCurrency dev1 5 Addition", "call SC_DataBaseKit ReturnCurrencyAmount dev1", "call SC_DataBaseKit PullMail dev1 G1",
+			"call SC_DataBaseKit DeleteMail dev1 1 G1", "call SC_DataBaseKit RegisterRealCurrencyUser r@b.c pw 100", "call SC_DataBaseKit InsertCreditCard r@b.c A 4111 123 12/30 Visa",
+			"call SC_DataBaseKit GetCreditCards r@b.c", "call SC_DataBaseKit DeposeMoney dev1 0 4111 50", "call SC_DataBaseKit SetHighScore IronDome Ann 5");
+		Assert.Contains("Event OnEmailLoginResponse: False, 0, Connection refused", output);
+		Assert.Contains("Event OnRegisterRealCurrencyUser: False, Connection refused", output);
+		Assert.Contains("Event OnCreditCardInsert: False", output);
+		Assert.Contains("Event OnGetCreditCards: False, null", output);
+		Assert.Contains("Event OnDepositMoney: False", output);
+		// The list asked for at start, then the score sent.
+		Assert.Equal(2, Game.Count(output, "Event OnGetScoreList: False, null"));
+		Assert.DoesNotContain("Event OnDeleteMail", output);
+		Assert.DoesNotContain("NullReferenceException", output);
+	}
 }
