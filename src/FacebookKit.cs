@@ -101,8 +101,9 @@ public class FacebookKit {
 		Debug.Log(_Res.Text);
 		Dictionary<string, object> fields = Json.Deserialize(_Res.Text) as Dictionary<string, object>;
 		object obj2;
-		// Without a "picture" key, no event fires and the cached URL keeps its earlier value.
-		if (fields.TryGetValue("picture", out obj2))
+		// Without a "picture" key, or when the text is not a JSON object, no event fires and the
+		// cached URL keeps its earlier value.
+		if (fields != null && fields.TryGetValue("picture", out obj2))
 		{
 			// The casts throw unless "picture" holds a "data" object whose "url" is a string. The
 			// URL is cached before listeners are told.

@@ -23,10 +23,12 @@ public class FacebookTests
 	public void TheKitSignsInInvitesAndReadsTheUsersGraph()
 	{
 		Dictionary<string, string> user = new Dictionary<string, string> { { "FACEBOOK_USER_ID", "42" }, { "FACEBOOK_USER_NAME", "Ann" } };
-		string output = Game.Run(user, "call FacebookKit GetMeGraph", "call FacebookKit InviteFriends", "call FacebookKit Login email",
+		string output = Game.Run(user, "call FacebookKit GetMeGraph", "call FacebookKit GetMyPictureGraph", "call FacebookKit InviteFriends", "call FacebookKit Login email",
 			"call FacebookKit GetMeGraph", "call FacebookKit GetMyPictureGraph", "call FacebookKit GetProfilePictureUrl", "call SC_GuiManager PostToFacebookFeed");
 		Assert.Contains("FB: platform IOSFacebook ready", output);
 		Assert.Contains("Event OnMeGraphCallBack: null", output);
+		Assert.DoesNotContain("NullReferenceException", output);
+		Assert.Single(Regex.Matches(output, "^Event OnPictureProfileGraphCallBack: ", RegexOptions.Multiline));
 		Assert.Contains("Event OnFriendsInviteCallBack: False, {\"request\":\"1\"}", output);
 		Assert.Contains("FB: game hidden, Time.timeScale 0", output);
 		Assert.Contains("FB: game shown, Time.timeScale 1", output);
