@@ -72,12 +72,12 @@ public class SC_AudioManager : MonoBehaviour {
 		soundBank.Add("SE_Gling" , Resources.Load("Sounds/SE_Gling")  as AudioClip) ;
 	}
 	/// <summary>
-	/// Uses the first idle source only; if every pooled source is busy the effect is dropped, and
-	/// an unknown name throws KeyNotFoundException.
+	/// Plays only while both sound and effects are on. Uses the first idle source only; if every
+	/// pooled source is busy the effect is dropped, and an unknown name throws KeyNotFoundException.
 	/// </summary>
 	public void PlaySoundEffect (string _SoundtoPlay)
 	{
-		if(sound)
+		if(sound && sfx)
 		{
 			foreach (AudioSource ac in audioSources)   
 			{

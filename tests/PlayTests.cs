@@ -155,11 +155,12 @@ public class PlayTests
 	{
 		Dictionary<string, string> settings = new Dictionary<string, string> { { "PLAYERPREFS", Game.NewPrefs() } };
 		Game.Run(settings, "call SC_AudioManager SetSfx False");
-		string output = Game.Run(settings, "call SC_AudioManager GetSfx", "call SC_AudioManager sfx",
-			"call SC_AudioManager PlaySoundEffect Alarm", "call SC_AudioManager PlaySoundEffect Alarm", "call SC_AudioManager PlaySoundEffect Alarm", "call SC_AudioManager PlaySoundEffect Alarm",
+		string output = Game.Run(settings, "call SC_AudioManager GetSfx", "call SC_AudioManager sfx", "call SC_AudioManager PlaySoundEffect Shoot",
+			"call SC_AudioManager SetSfx True", "call SC_AudioManager PlaySoundEffect Alarm", "call SC_AudioManager PlaySoundEffect Alarm", "call SC_AudioManager PlaySoundEffect Alarm", "call SC_AudioManager PlaySoundEffect Alarm",
 			"call SC_AudioManager PlayBackgroundSound Explosion01", "wait 2.5", "call SC_AudioManager shouldRepeat True",
 			"call SC_AudioManager PlayBackgroundSound SE_Gling", "wait 2.5");
 		Assert.Contains("SC_AudioManager.sfx = False", output);
+		Assert.Equal(0, Game.Count(output, "Sound: Shoot at volume 0.2"));
 		Assert.Equal(3, Game.Count(output, "Sound: Alarm at volume 0.2"));
 		Assert.Equal(1, Game.Count(output, "Sound: Explosion01 at volume 1"));
 		Assert.Equal(3, Game.Count(output, "Sound: SE_Gling at volume 1"));
