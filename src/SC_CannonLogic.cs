@@ -70,13 +70,14 @@ public class SC_CannonLogic : MonoBehaviour {
 				}
 			}
 		}
-		// The touch path does not update currentTime, so touch shots are not spaced by the delay.
 		if(Input.touchCount > 0)
 		{
 			if(Input.GetTouch(0).phase == TouchPhase.Began && sc_GameLogic.isGameStarted )
 			{
 				if (Time.time > currentTime + timeToWait )
 				{
+					currentTime = Time.time;
+					
 					RotateCannon();
 					GameObject bullet;
 					bullet = recycler.nextFree;

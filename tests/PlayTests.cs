@@ -71,15 +71,15 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void ShotsAreSpacedByMouseKeptBelowTheTopEighthAndRemovedAfterThreeSeconds()
+	public void ShotsAreSpacedKeptBelowTheTopEighthAndRemovedAfterThreeSeconds()
 	{
 		string output = Game.Run(Round("wait 1", "click 400 100", "click 400 100", "wait 0.6", "click 400 470",
 			"touch 300 100", "touch 300 100", "show", "wait 3.1", "click 400 100", "show"));
-		Assert.Equal(1, Game.Count(output, "Gui_Game_MissileTxt \"3\""));
-		Assert.Equal(1, Game.Count(output, "Bullet2"));
+		Assert.Equal(1, Game.Count(output, "Gui_Game_MissileTxt \"2\""));
+		Assert.Equal(1, Game.Count(output, "Bullet1"));
 		// Destroyed bullets leave the pool: the next shot needs a new copy.
 		Assert.Equal(1, Game.Count(output, "HeadUpText \"Availiable: 0, Total: 1\""));
-		Assert.Equal(1, Game.Count(output, "Bullet3"));
+		Assert.Equal(1, Game.Count(output, "Bullet2"));
 	}
 
 	[Fact]
