@@ -119,8 +119,7 @@ public class FacebookKit {
 
 	public static void PostToFacebookFeed(string _LinkCaption , string _Picture , string _LinkName , string _Link){
 		Debug.Log("PostToFacebookFeed");
-		string linkCaption = _LinkCaption;
-		FB.Feed(string.Empty , _Link ,  _LinkName , linkCaption , string.Empty , _Picture , string.Empty , string.Empty , string.Empty , string.Empty , null , null);
+		FB.Feed(string.Empty , _Link ,  _LinkName , _LinkCaption , string.Empty , _Picture , string.Empty , string.Empty , string.Empty , string.Empty , null , null);
 	}
 	
 }

@@ -26,11 +26,11 @@ public class SC_CannonLogic : MonoBehaviour {
 	
         if (this.sc_GuiManager == null)
         {
-            this.sc_GuiManager = GameObject.Find("SC_GuiManager").GetComponent<SC_GuiManager>() as SC_GuiManager;
+            this.sc_GuiManager = GameObject.Find("SC_GuiManager").GetComponent<SC_GuiManager>();
         }
         if (this.sc_GameLogic == null)
         {
-            this.sc_GameLogic = GameObject.Find("SC_GameLogic").GetComponent<SC_GameLogic>() as SC_GameLogic;
+            this.sc_GameLogic = GameObject.Find("SC_GameLogic").GetComponent<SC_GameLogic>();
         }
 	}
 	void Start () {
@@ -60,8 +60,7 @@ public class SC_CannonLogic : MonoBehaviour {
 					currentTime = Time.time;
 					
 					RotateCannon();
-					GameObject bullet;
-					bullet = recycler.nextFree;
+					GameObject bullet = recycler.nextFree;
 					
 					
 					bullet.name = "Bullet" + bulletCounter++;
@@ -79,8 +78,7 @@ public class SC_CannonLogic : MonoBehaviour {
 					currentTime = Time.time;
 					
 					RotateCannon();
-					GameObject bullet;
-					bullet = recycler.nextFree;
+					GameObject bullet = recycler.nextFree;
 					
 					bullet.name = "Bullet" + bulletCounter++;
 					bullet.transform.parent = bulletsHolder.transform;
@@ -94,7 +92,6 @@ public class SC_CannonLogic : MonoBehaviour {
 	{
 		// Aims from the mouse position even on touch input.
 		float xx = camera.ScreenToWorldPoint(Input.mousePosition).x;
-		float yy = camera.ScreenToWorldPoint(Input.mousePosition).y;
 		float zz = camera.ScreenToWorldPoint(Input.mousePosition).z;
 		
 		

@@ -244,10 +244,9 @@ public class SC_GameLogic : MonoBehaviour {
 		if (OnGameOver != null) {
 			OnGameOver ();	
 		}
-		float curScore = 0;
 		// Each hit is worth 110 and each shot costs 10. For example, 8 hits and 50 shots give 880
 		// - 500 = 380. The score can go negative.
-		curScore = killedMissile*110f - shootedMissile*10f;
+		float curScore = killedMissile*110f - shootedMissile*10f;
 		sc_GuiManager.unityObjects["Gui_Game_GameOverScreen"].SetActive(true);
 		sc_GuiManager.unityObjects["Gui_Game_GameOverScreenTime"].GetComponent<SpriteText>().Text = ((int)(Time.time - gameTime)).ToString();
 		sc_GuiManager.unityObjects["Gui_Game_GameOverScreenMissed"].GetComponent<SpriteText>().Text = shootedMissile.ToString();
@@ -307,9 +306,8 @@ public class SC_GameLogic : MonoBehaviour {
 	}
 	
 	public void UpdateBar(){
-		float curScore = 0;
 		// Uses the same formula as GameOver, so the in-game score matches the final one.
-		curScore = killedMissile*110 - shootedMissile*10;
+		float curScore = killedMissile*110 - shootedMissile*10;
 		sc_GuiManager.unityObjects["Gui_Game_MissileTxt"].GetComponent<SpriteText>().Text = shootedMissile.ToString();
 		sc_GuiManager.unityObjects["Gui_Game_RocketTxt"].GetComponent<SpriteText>().Text = killedMissile.ToString();
 		sc_GuiManager.unityObjects["Gui_Game_ScoreTxt"].GetComponent<SpriteText>().Text = curScore.ToString();

@@ -121,7 +121,7 @@ public class SC_GuiManager : MonoBehaviour {
 				prefabRef = OverridePrefabRef.ToString();
 			}
 			// Loads the menu prefab from "<folder>/<folder>Menu" under Resources.
-			GameObject toPrint = Instantiate(Resources.Load(prefabRef+"/"+prefabRef+"Menu")) as GameObject;
+			Instantiate(Resources.Load(prefabRef+"/"+prefabRef+"Menu"));
 		}
 		// Listeners are notified even when no menu was instantiated.
 		if (OnFinishedInitGameObjects != null) {

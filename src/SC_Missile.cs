@@ -112,7 +112,7 @@ public class SC_Missile : MonoBehaviour
 		missileMesh.GetComponent<BoxCollider>().enabled = false;
 		// The int overload excludes the upper bound, so it picks 0 to 9 and explosions needs at
 		// least 10 entries.
-		Object.Instantiate(explosions [(int)Random.Range(0, 10)], transform.position, Quaternion.identity);
+		Object.Instantiate(explosions [Random.Range(0, 10)], transform.position, Quaternion.identity);
 		sc_GameLogic.UpdateBar();
 		yield return new WaitForSeconds(1f);
 		
