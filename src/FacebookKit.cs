@@ -100,14 +100,14 @@ public class FacebookKit {
 	{
 		Debug.Log(_Res.Text);
 		Dictionary<string, object> fields = Json.Deserialize(_Res.Text) as Dictionary<string, object>;
-		object obj2;
+		object picture;
 		// Without a "picture" key, or when the text is not a JSON object, no event fires and the
 		// cached URL keeps its earlier value.
-		if (fields != null && fields.TryGetValue("picture", out obj2))
+		if (fields != null && fields.TryGetValue("picture", out picture))
 		{
 			// The casts throw unless "picture" holds a "data" object whose "url" is a string. The
 			// URL is cached before listeners are told.
-			profilePictureUrl = (string) (((Dictionary<string, object>)obj2)["data"] as Dictionary<string , object>)["url"];
+			profilePictureUrl = (string) (((Dictionary<string, object>)picture)["data"] as Dictionary<string , object>)["url"];
 			if(OnPictureProfileGraphCallBack != null){
 				OnPictureProfileGraphCallBack(profilePictureUrl);
 			}

@@ -103,10 +103,10 @@ public class SC_AudioManager : MonoBehaviour {
 	
 	public void PlayBackgroundSound (string _SoundtoPlay)
 	{
-		StartCoroutine(PlayPlayBackgroundSoundEnumerator(_SoundtoPlay));
+		StartCoroutine(PlayBackgroundSoundEnumerator(_SoundtoPlay));
 	}
 	
-	public IEnumerator PlayPlayBackgroundSoundEnumerator(string _SoundtoPlay)
+	public IEnumerator PlayBackgroundSoundEnumerator(string _SoundtoPlay)
 	{
 		backgroundAudioSource.clip = soundBank[_SoundtoPlay];
 		backgroundAudioSource.Play() ;
@@ -114,7 +114,7 @@ public class SC_AudioManager : MonoBehaviour {
 		// current play finish without a restart.
 		yield return new WaitForSeconds(backgroundAudioSource.clip.length);
 		if(shouldRepeat)
-			{StartCoroutine(PlayPlayBackgroundSoundEnumerator(_SoundtoPlay));}
+			{StartCoroutine(PlayBackgroundSoundEnumerator(_SoundtoPlay));}
 	}
 	
 	public void MuteSounds(){

@@ -185,9 +185,9 @@ public class SC_DataBaseKit : MonoBehaviour {
 
     }
 
-    public void DeleteUser(string _Email)
+    public void DeleteUser(string _DeviceUniqueIdentifier)
     {
-        StartCoroutine(DeleteUserIEnumerator(_Email));
+        StartCoroutine(DeleteUserIEnumerator(_DeviceUniqueIdentifier));
     }
 
     IEnumerator DeleteUserIEnumerator(string _DeviceUniqueIdentifier)
